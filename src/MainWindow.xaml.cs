@@ -20,7 +20,7 @@ namespace AMLViewer
         string appDataEvretixPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Evretix");
 
         AMLDocumentDefinition NewDocumentDefnition;
-        AMLDocument NewDocument = new AMLDocument();
+        AMLDocument NewDocument;
 
         public MainWindow()
         {
