@@ -19,7 +19,6 @@ namespace AMLViewer
 
         public string Title
         {
-            get { return (string)closableTabHeader.label_TabTitle.Content; }
             set { closableTabHeader.label_TabTitle.Content = value; }
         }
 
