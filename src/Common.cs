@@ -86,6 +86,8 @@ namespace AMLViewer
                 AMLDataRow CurrentAMLRow = (AMLDataRow)rowView.Row;
                 AMLItem CurrentAMLItem = AMLDocument.GlobalItemHeaderList[CurrentAMLRow.ReferenceItemObject.AMLPropertiesList["ROOTID"]].VersionList[CurrentAMLRow.ReferenceItemObject.VersionId];
                 string SourcePath = App.Current.Properties["TempPath"] + @"\" + CurrentAMLItem.Object_GUID + "_" + CurrentAMLItem.AMLPropertiesList["filename"];
+                if (!Path.GetFullPath(SourcePath).StartsWith(Path.GetFullPath(App.Current.Properties["TempPath"] + @"\"), StringComparison.OrdinalIgnoreCase))
+                    throw new InvalidDataException("The attached file name points outside the extracted archive.");
                 string ext = Path.GetExtension(SourcePath);
                 Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
                 sd.FileName = CurrentAMLItem.AMLPropertiesList["filename"];
@@ -148,11 +150,25 @@ namespace AMLViewer
 
         private static void mnOpen_Click(object sender, RoutedEventArgs e)
         {
-            OpenItem(CurrentMenuRowView);
+            try
+            {
+                OpenItem(CurrentMenuRowView);
+            }
+            catch (Exception ex)
+            {
+                ShowError("An error occurred while loading the selected item.", ex);
+            }
         }
         private static void mnSaveAs_Click(object sender, RoutedEventArgs e)
         {
-            FileSaveAs(CurrentMenuRowView);
+            try
+            {
+                FileSaveAs(CurrentMenuRowView);
+            }
+            catch (Exception ex)
+            {
+                ShowError("An error occurred while saving the selected file.", ex);
+            }
         }
         private static void mnOpen_Relationship(object sender, RoutedEventArgs e)
         {

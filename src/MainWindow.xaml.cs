@@ -178,7 +178,7 @@ namespace AMLViewer
 
         private void OpenAMLFile(string filename)
         {
-            string TempPath = appDataEvretixPath + Path.GetFileName(filename);
+            string TempPath = Path.Combine(appDataEvretixPath, Path.GetFileName(filename));
             string TocPath = TempPath + @"\" + "AmlExport.xml";
             if (File.Exists(TempPath))
                 File.Delete(TempPath);
@@ -204,6 +204,11 @@ namespace AMLViewer
         {
             trMnCurrentItem = null;
             var tr = (sender as TreeView);
+            DependencyObject ClickedNode = e.OriginalSource as DependencyObject;
+            while (ClickedNode != null && !(ClickedNode is TreeViewItem))
+                ClickedNode = System.Windows.Media.VisualTreeHelper.GetParent(ClickedNode);
+            if (ClickedNode != null)
+                (ClickedNode as TreeViewItem).IsSelected = true;
             if ((tr.SelectedItem) is AMLTreeViewItem)
             {
                 var itemObj = (tr.SelectedItem as AMLTreeViewItem).ReferenceItemObject;
@@ -226,19 +231,35 @@ namespace AMLViewer
 
         private void mnOpen_Click(object sender, RoutedEventArgs e)
         {
-            DataViewBuilder.AddItemTab(trMnCurrentItem);
+            try
+            {
+                DataViewBuilder.AddItemTab(trMnCurrentItem);
+            }
+            catch (Exception ex)
+            {
+                Common.ShowError("An error occurred while loading the selected item.", ex);
+            }
         }
         private void mnSaveAs_Click(object sender, RoutedEventArgs e)
         {
-            string SourcePath = App.Current.Properties["TempPath"] + @"\" + trMnCurrentItem.Object_GUID + "_" + trMnCurrentItem.AMLPropertiesList["filename"];
-            string ext = Path.GetExtension(SourcePath);
-            Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
-            sd.FileName = trMnCurrentItem.AMLPropertiesList["filename"];
-            bool? result = sd.ShowDialog();
-            if (result == true)
+            try
             {
-                File.Copy(SourcePath, sd.FileName, true);
-                File.SetLastWriteTime(sd.FileName, DateTime.Now);
+                string SourcePath = App.Current.Properties["TempPath"] + @"\" + trMnCurrentItem.Object_GUID + "_" + trMnCurrentItem.AMLPropertiesList["filename"];
+                if (!Path.GetFullPath(SourcePath).StartsWith(Path.GetFullPath(App.Current.Properties["TempPath"] + @"\"), StringComparison.OrdinalIgnoreCase))
+                    throw new InvalidDataException("The attached file name points outside the extracted archive.");
+                string ext = Path.GetExtension(SourcePath);
+                Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
+                sd.FileName = trMnCurrentItem.AMLPropertiesList["filename"];
+                bool? result = sd.ShowDialog();
+                if (result == true)
+                {
+                    File.Copy(SourcePath, sd.FileName, true);
+                    File.SetLastWriteTime(sd.FileName, DateTime.Now);
+                }
+            }
+            catch (Exception ex)
+            {
+                Common.ShowError("An error occurred while saving the selected file.", ex);
             }
         }
     }

@@ -268,8 +268,8 @@ namespace AMLViewer
         {
             try
             {
-                DataRowView SelectedRowview = (DataRowView)this.expandableGrid.SelectedItem;
-                int selected_index = this.expandableGrid.SelectedIndex;
+                DataRowView SelectedRowview = (DataRowView)((FrameworkElement)sender).DataContext;
+                int selected_index = this.expandableGrid.Items.IndexOf(SelectedRowview);
 
                 AMLDataRow ParentRow = (AMLDataRow)SelectedRowview.Row;
                 string CurrentButtonText = ParentRow["BUTTON_TEXT"].ToString();
