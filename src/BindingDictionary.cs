@@ -32,6 +32,7 @@ namespace AMLViewer
                 {
                     //non existent key add item
                     Dic.Add(key, value);
+                    NotifyPropertyChanged("Dic[" + key + "]");
                 }
             }
         }

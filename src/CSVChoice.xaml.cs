@@ -62,6 +62,13 @@ namespace AMLViewer
             }
 
         }
+
+        protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+        {
+            // an OK with no delimiter keeps the dialog open
+            e.Cancel = DialogResult == true && String.IsNullOrEmpty(CharacterSeperator);
+            base.OnClosing(e);
+        }
        
     }
 }

@@ -58,8 +58,14 @@ namespace AMLViewer
                 writer.WriteLine(HeaderLine);
 
 
-                WriteDataToFile(writer, DataGridSource,1);
-                writer.Close();
+                try
+                {
+                    WriteDataToFile(writer, DataGridSource,1);
+                }
+                finally
+                {
+                    writer.Close();
+                }
 
                 ModernDialog.ShowMessage(String.Format("CSV File Exported to {0}",strFileName), "CSV Export", MessageBoxButton.OK);
 

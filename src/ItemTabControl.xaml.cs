@@ -29,6 +29,7 @@ namespace AMLViewer
         private void PopulateComboBox(AMLItem Item, ComboBox CurrentComboBox)
         {
             List<ComboBoxItem> lstComboBox = new List<ComboBoxItem>();
+            ComboBoxItem CurrentComboBoxItem = null;
 
             if (Item.Parent != null)
             {
@@ -42,11 +43,12 @@ namespace AMLViewer
                     lstComboBox.Add(cbi);
 
                     if (kvp.Value == Item)
-                        CurrentComboBox.SelectedItem = cbi;
+                        CurrentComboBoxItem = cbi;
                 }
             }
 
             CurrentComboBox.ItemsSource = lstComboBox;
+            CurrentComboBox.SelectedItem = CurrentComboBoxItem;
 
             if(lstComboBox.Count <= 1)
                 CurrentComboBox.IsEnabled = false;

@@ -1,9 +1,11 @@
 // Stand-in for ModernUI for WPF, which the NuGet registry here does not serve.
+using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
+using System.Windows.Input;
 
 namespace FirstFloor.ModernUI.Windows.Controls
 {
@@ -30,7 +32,8 @@ namespace FirstFloor.ModernUI.Windows.Controls
             OkButton.IsDefault = true;
             OkButton.MinWidth = 80;
             OkButton.Margin = new Thickness(4);
-            OkButton.Click += new RoutedEventHandler(OkButton_Click);
+            // a command runs after the button's Click handlers, so a dialog's own handler comes first
+            OkButton.Command = new CloseCommand(this);
 
             SizeToContent = SizeToContent.WidthAndHeight;
             ResizeMode = ResizeMode.NoResize;
@@ -66,9 +69,26 @@ namespace FirstFloor.ModernUI.Windows.Controls
             Template = template;
         }
 
-        private void OkButton_Click(object sender, RoutedEventArgs e)
+        private class CloseCommand : ICommand
         {
-            DialogResult = true;
+            private readonly ModernDialog dialog;
+
+            public CloseCommand(ModernDialog dialog)
+            {
+                this.dialog = dialog;
+            }
+
+            public event EventHandler CanExecuteChanged { add { } remove { } }
+
+            public bool CanExecute(object parameter)
+            {
+                return true;
+            }
+
+            public void Execute(object parameter)
+            {
+                dialog.DialogResult = true;
+            }
         }
 
         public static MessageBoxResult ShowMessage(string text, string title, MessageBoxButton button)
