@@ -85,9 +85,7 @@ namespace AMLViewer
             {
                 AMLDataRow CurrentAMLRow = (AMLDataRow)rowView.Row;
                 AMLItem CurrentAMLItem = AMLDocument.GlobalItemHeaderList[CurrentAMLRow.ReferenceItemObject.AMLPropertiesList["ROOTID"]].VersionList[CurrentAMLRow.ReferenceItemObject.VersionId];
-                string SourcePath = App.Current.Properties["TempPath"] + @"\" + CurrentAMLItem.Object_GUID + "_" + CurrentAMLItem.AMLPropertiesList["filename"];
-                if (!Path.GetFullPath(SourcePath).StartsWith(Path.GetFullPath(App.Current.Properties["TempPath"] + @"\"), StringComparison.OrdinalIgnoreCase))
-                    throw new InvalidDataException("The attached file name points outside the extracted archive.");
+                string SourcePath = AttachedFilePath(CurrentAMLItem);
                 string ext = Path.GetExtension(SourcePath);
                 Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
                 sd.FileName = CurrentAMLItem.AMLPropertiesList["filename"];
@@ -98,6 +96,15 @@ namespace AMLViewer
                     File.SetLastWriteTime(sd.FileName, DateTime.Now);
                 }
             }
+        }
+
+        public static string AttachedFilePath(AMLItem Item)
+        {
+            string basePath = Path.GetFullPath(App.Current.Properties["TempPath"] + @"\");
+            string filePath = Path.GetFullPath(App.Current.Properties["TempPath"] + @"\" + Item.Object_GUID + "_" + Item.AMLPropertiesList["filename"]);
+            if (!filePath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+                throw new InvalidDataException("The attached file name points outside the extracted archive.");
+            return filePath;
         }
 
         public static void OpenRelationshipItem(DataRowView rowView)

@@ -21,11 +21,7 @@ namespace AMLViewer
         {
             if (Item.ItemType == "File")
             {
-                string basePath = Path.GetFullPath(App.Current.Properties["TempPath"] + @"\");
-                string filePath = Path.GetFullPath(App.Current.Properties["TempPath"] + @"\" + Item.Object_GUID + "_" + Item.AMLPropertiesList["filename"]);
-                if (!filePath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
-                    throw new InvalidDataException("The attached file name points outside the extracted archive.");
-                System.Diagnostics.Process.Start(filePath);
+                System.Diagnostics.Process.Start(Common.AttachedFilePath(Item));
                 return;
             }
             ItemTabControl Ictl = new ItemTabControl();

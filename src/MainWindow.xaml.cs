@@ -244,9 +244,7 @@ namespace AMLViewer
         {
             try
             {
-                string SourcePath = App.Current.Properties["TempPath"] + @"\" + trMnCurrentItem.Object_GUID + "_" + trMnCurrentItem.AMLPropertiesList["filename"];
-                if (!Path.GetFullPath(SourcePath).StartsWith(Path.GetFullPath(App.Current.Properties["TempPath"] + @"\"), StringComparison.OrdinalIgnoreCase))
-                    throw new InvalidDataException("The attached file name points outside the extracted archive.");
+                string SourcePath = Common.AttachedFilePath(trMnCurrentItem);
                 string ext = Path.GetExtension(SourcePath);
                 Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
                 sd.FileName = trMnCurrentItem.AMLPropertiesList["filename"];
