@@ -36,7 +36,7 @@ namespace AMLViewer
         public List<AMLDataRow> ChildList { get; set; }
 
         public AMLDataRow()
-            : base((DataRowBuilder)null)
+            : base(null)
         {
             ChildList = new List<AMLDataRow>();
         }

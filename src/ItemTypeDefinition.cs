@@ -62,14 +62,14 @@ namespace AMLViewer
             this.PluralLabel = currentItem.Element("label_plural") != null ? currentItem.Element("label_plural").Value : this.Label;
 
             IEnumerable<XElement> PropertiesList = currentItem.Elements("Relationships").Elements("Item").Distinct()
-                .Where(prop => prop.Attribute("type").Value.ToString().Equals("Property"));
+                .Where(prop => prop.Attribute("type").Value.Equals("Property"));
             foreach (XElement Property in PropertiesList)
             {
                 ItemTypeProperty PropertyObject = new ItemTypeProperty();
                 PropertyObject.Name = Property.Element("name").Value;
                 PropertyObject.Label = Property.Element("label") != null ? Property.Element("label").Value : PropertyObject.Name;
-                PropertyObject.Hidden = (Property.Element("is_hidden").Value == "1" ? 1 : 0) == 1;
-                PropertyObject.Hidden2 = (Property.Element("is_hidden2").Value == "1" ? 1 : 0) == 1;
+                PropertyObject.Hidden = Property.Element("is_hidden").Value == "1";
+                PropertyObject.Hidden2 = Property.Element("is_hidden2").Value == "1";
                 PropertyObject.DataType = Property.Element("data_type").Value == "item" ? Property.Element("data_source").Attribute("keyed_name").Value : Property.Element("data_type").Value;
                 PropertyObject.SortOrder = Property.Element("sort_order") != null ? Convert.ToInt32(Property.Element("sort_order").Value) : int.MaxValue;
 
@@ -106,7 +106,7 @@ namespace AMLViewer
             this.RelationshipType = currentItem.Element("keyed_name").Value;
             this.GridViewFormat = (currentItem.Element("grid_view") != null) && (!string.IsNullOrWhiteSpace(currentItem.Element("grid_view").Value)) 
                                     ? currentItem.Element("grid_view").Value : "left";
-            this.IsRelated = (currentItem.Element("related_notnull").Value == "1" ? 1 : 0) == 1;
+            this.IsRelated = currentItem.Element("related_notnull").Value == "1";
             this.RelatedItemType = (currentItem.Element("related_id") != null) && (!string.IsNullOrWhiteSpace(currentItem.Element("related_id").Attribute("keyed_name").Value))
                                     ? currentItem.Element("related_id").Attribute("keyed_name").Value : "";
 

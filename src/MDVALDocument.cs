@@ -388,9 +388,9 @@ namespace AMLViewer
             List<AMLRelationShipItem> newRelationshipList = new List<AMLRelationShipItem>();
 
             var relationshipId = from relationship in this.RelationshipItemList
-                                 select relationship.AMLPropertiesList["CompareCriteria"].ToString();
+                                 select relationship.AMLPropertiesList["CompareCriteria"];
             var relationshipCompareId = from relationship in CompareTo.RelationshipItemList
-                                        select relationship.AMLPropertiesList["CompareCriteria"].ToString();
+                                        select relationship.AMLPropertiesList["CompareCriteria"];
 
             // Intersect yields each shared criteria value once.
             var existingrelationshipsIds = relationshipId.Intersect(relationshipCompareId);

@@ -235,7 +235,7 @@ namespace AMLViewer
                         FrameworkElementFactory expand_text = new FrameworkElementFactory(typeof(TextBlock));
                         expand_text.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("BUTTON_TEXT"));
                         expand_text.SetBinding(TextBlock.ForegroundProperty, new System.Windows.Data.Binding("COLOR_BUTTON_TEXT"));
-                        expand_text.SetValue(TextBlock.FontSizeProperty, Double.Parse("12"));
+                        expand_text.SetValue(TextBlock.FontSizeProperty, 12.0);
                         expand_text.SetValue(TextBlock.FontWeightProperty, FontWeights.ExtraBold);
                         expand_text.SetValue(TextBlock.FontFamilyProperty, new System.Windows.Media.FontFamily("Arial Black"));
                         button_expand.AppendChild(expand_text);
