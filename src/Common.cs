@@ -129,27 +129,27 @@ namespace AMLViewer
                 AMLDataRow CurrentAMLRow = (AMLDataRow)SelectedItem.Row;
                 if (CurrentAMLRow.ReferenceItemObject != null && CurrentAMLRow.ReferenceItemObject.ItemType.Equals("File"))
                 {
-                    var dataContext = new System.Windows.Controls.ContextMenu();
+                    var contextMenu = new System.Windows.Controls.ContextMenu();
                     var item = new MenuItem();
                     item.Header = "Save As";
                     item.Click += new RoutedEventHandler(mnSaveAs_Click);
-                    dataContext.Items.Add(item);
+                    contextMenu.Items.Add(item);
                     var itemOpen = new MenuItem();
                     itemOpen.Header = "Open";
                     itemOpen.Click += new RoutedEventHandler(mnOpen_Click);
-                    dataContext.Items.Add(itemOpen);
-                    dataContext.IsOpen = true;
+                    contextMenu.Items.Add(itemOpen);
+                    contextMenu.IsOpen = true;
                     CurrentMenuRowView = SelectedItem;
                 }
                 else if (CurrentAMLRow.ReferenceItemObject != null && CurrentAMLRow.RelationshipItemObject != null)
                 {
-                    var dataContext = new System.Windows.Controls.ContextMenu();
+                    var contextMenu = new System.Windows.Controls.ContextMenu();
                     var RelationshipOpen = new MenuItem();
                     AMLDocumentDefinition DocumentDefinition = (AMLDocumentDefinition)App.Current.Properties["DocumentDefinition"];
                     RelationshipOpen.Header = "View " + DocumentDefinition.ItemTypeDefinitionList[CurrentAMLRow.RelationshipItemObject.ItemType].Label;
                     RelationshipOpen.Click += new RoutedEventHandler(mnOpen_Relationship);
-                    dataContext.Items.Add(RelationshipOpen);
-                    dataContext.IsOpen = true;
+                    contextMenu.Items.Add(RelationshipOpen);
+                    contextMenu.IsOpen = true;
                     CurrentMenuRowView = SelectedItem;
                 }
             }

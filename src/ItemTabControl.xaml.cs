@@ -64,7 +64,7 @@ namespace AMLViewer
             ChildTab.Items.Insert(ChildTab.Items.Count, propTab);
 
 
-            var tabItems = BuildRelationshiTabs(Item);
+            var tabItems = BuildRelationshipTabs(Item);
 
             foreach (TabItem ti in tabItems)
             {
@@ -74,9 +74,9 @@ namespace AMLViewer
             ChildTab.SelectedIndex = 0;
         }
 
-        private TabItem BuildPropertiesTab(AMLItem referncedItem)
+        private TabItem BuildPropertiesTab(AMLItem referencedItem)
         {
-            ItemTypeDefinition ItemDefinition = ((AMLDocumentDefinition)Application.Current.Properties["DocumentDefinition"]).ItemTypeDefinitionList[referncedItem.ItemType];
+            ItemTypeDefinition ItemDefinition = ((AMLDocumentDefinition)Application.Current.Properties["DocumentDefinition"]).ItemTypeDefinitionList[referencedItem.ItemType];
             DataTable PropTable = new DataTable();
             TabItem propTab = new TabItem();
             //build the properties
@@ -86,7 +86,7 @@ namespace AMLViewer
             PropTable.Columns.Add("Previous Value");
             PropTable.Columns.Add("COLOR_Property");
 
-            foreach(var kvp in referncedItem.AMLPropertiesList)
+            foreach(var kvp in referencedItem.AMLPropertiesList)
             {
 
                 if (ItemDefinition.PropertyList.ContainsKey(kvp.Key))
@@ -97,14 +97,14 @@ namespace AMLViewer
                         dr["Property Name"] = ItemDefinition.PropertyList[kvp.Key].Label;
 
                         string prevdata ="";
-                        if (referncedItem.AMLPropertiesList.ContainsKey(kvp.Key.ToUpper() + "_PREVIOUS"))
-                            prevdata = " (" + referncedItem.AMLPropertiesList[kvp.Key.ToUpper() + "_PREVIOUS"] + ")";
+                        if (referencedItem.AMLPropertiesList.ContainsKey(kvp.Key.ToUpper() + "_PREVIOUS"))
+                            prevdata = " (" + referencedItem.AMLPropertiesList[kvp.Key.ToUpper() + "_PREVIOUS"] + ")";
 
                         dr["Property Value"] = kvp.Value;
                         dr["Previous Value"] = prevdata;
 
-                        if(referncedItem.AMLPropertiesList.ContainsKey(kvp.Key.ToUpper() + "_STATUS"))
-                            dr["COLOR_Property"] = Common.GetColor(referncedItem.AMLPropertiesList[kvp.Key.ToUpper() + "_STATUS"]);
+                        if(referencedItem.AMLPropertiesList.ContainsKey(kvp.Key.ToUpper() + "_STATUS"))
+                            dr["COLOR_Property"] = Common.GetColor(referencedItem.AMLPropertiesList[kvp.Key.ToUpper() + "_STATUS"]);
                         else
                             dr["COLOR_Property"] = Common.DataGridStandardFont;
 
@@ -125,12 +125,12 @@ namespace AMLViewer
 
             return propTab;
         }
-        private List<TabItem> BuildRelationshiTabs(AMLItem referncedItem)
+        private List<TabItem> BuildRelationshipTabs(AMLItem referencedItem)
         {
             List<TabItem> lstTab = new List<TabItem>();
             AMLDocumentDefinition docDef = (AMLDocumentDefinition)Application.Current.Properties["DocumentDefinition"];
 
-            foreach (var kvp in referncedItem.RelationshipTypeList)
+            foreach (var kvp in referencedItem.RelationshipTypeList)
             {
                 TabItem ti = new TabItem();
                 ti.Header = docDef.ItemTypeDefinitionList[kvp.Key].PluralLabel;

@@ -66,7 +66,7 @@ namespace AMLViewer
                 MyItemVersionList.Add(Source_Item.CurrentVersion);
             }
 
-            AMLDataTable(MyPropertiesList, MyItemVersionList);
+            BuildDataTable(MyPropertiesList, MyItemVersionList);
 
             DataBind(MyPropertiesList);            
                 
@@ -77,7 +77,7 @@ namespace AMLViewer
         /// </summary>
         /// <param name="MyPropertiesList">Properties to include on the grid</param>
         /// <param name="MyItemVersionList">The current item version list</param>
-        private void AMLDataTable(IOrderedEnumerable<ItemTypeProperty> MyPropertiesList, List<AMLItem> MyItemVersionList)
+        private void BuildDataTable(IOrderedEnumerable<ItemTypeProperty> MyPropertiesList, List<AMLItem> MyItemVersionList)
         {
             AMLDataTable MyDataTable = new AMLDataTable();
 

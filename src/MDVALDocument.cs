@@ -169,10 +169,10 @@ namespace AMLViewer
             // old one, which fills it with Removed placeholder items; it is then merged in below.
             foreach (string removedRelationship in removedRelationshipTypes)
             {
-                AMLRelationshipType newRemovedCreationship = new AMLRelationshipType();
-                newRemovedCreationship.RelationshipType = CompareTo.RelationshipTypeList[removedRelationship].RelationshipType;
-                newRemovedCreationship.CompareObject(CompareTo.RelationshipTypeList[removedRelationship]);
-                newRelationshipList.Add(removedRelationship, newRemovedCreationship);
+                AMLRelationshipType newRemovedRelationship = new AMLRelationshipType();
+                newRemovedRelationship.RelationshipType = CompareTo.RelationshipTypeList[removedRelationship].RelationshipType;
+                newRemovedRelationship.CompareObject(CompareTo.RelationshipTypeList[removedRelationship]);
+                newRelationshipList.Add(removedRelationship, newRemovedRelationship);
             }
 
             foreach (string intersectType in intersectTypes)
@@ -194,7 +194,7 @@ namespace AMLViewer
         public static AMLItem LoadItem(XElement currentItem, bool IsRelationshipItem = false)
         {
             // Read only at the filter below, to test IsRelated for relationship types.
-            var docDefintion = (AMLDocumentDefinition)Application.Current.Properties["DocumentDefinition"];
+            var docDefinition = (AMLDocumentDefinition)Application.Current.Properties["DocumentDefinition"];
             string objguid = currentItem.Element("config_id").Value;
             // The version key is major_rev followed by generation, for example "A" and "3" give
             // "A3".
@@ -287,7 +287,7 @@ namespace AMLViewer
                 // A relationship without a related item is kept only if its type's definition is
                 // not IsRelated; dropped relationships still had their related and nested items
                 // loaded and registered by the call above.
-                if (newRelationShipItem.RelatedItem != null || !(docDefintion.RelationshipDefinitionList[relationshipType].IsRelated)) // Not reference item or relationshp type has to be related
+                if (newRelationShipItem.RelatedItem != null || !(docDefinition.RelationshipDefinitionList[relationshipType].IsRelated)) // Not reference item or relationshp type has to be related
                 {
                     relationShip.RelationshipItemList.Add(newRelationShipItem);
 
@@ -412,18 +412,18 @@ namespace AMLViewer
             // itself, whose value becomes empty.
             foreach (AMLRelationShipItem removedrelationshipitem in removedrelationships)
             {
-                AMLRelationShipItem newAddedRelationship = new AMLRelationShipItem();
-                newAddedRelationship.CompareObject(removedrelationshipitem);
+                AMLRelationShipItem newRemovedRelationship = new AMLRelationShipItem();
+                newRemovedRelationship.CompareObject(removedrelationshipitem);
 
-                newRelationshipList.Add(newAddedRelationship);
+                newRelationshipList.Add(newRemovedRelationship);
             }
 
             // Each item found only on this side is compared against an empty item, so every one of
             // its properties is marked Added and no placeholder is needed.
             foreach (AMLRelationShipItem addedrelationshipitem in addedRelationships)
             {
-                AMLRelationShipItem newRemovedrelationship = new AMLRelationShipItem();
-                addedrelationshipitem.CompareObject(newRemovedrelationship);
+                AMLRelationShipItem newAddedRelationship = new AMLRelationShipItem();
+                addedrelationshipitem.CompareObject(newAddedRelationship);
             }
 
             foreach (var existingrelationshipitem in existingrelationships)

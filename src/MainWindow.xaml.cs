@@ -19,7 +19,7 @@ namespace AMLViewer
         string filename;
         string appDataEvretixPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Evretix");
 
-        AMLDocumentDefinition NewDocumentDefnition;
+        AMLDocumentDefinition NewDocumentDefinition;
         AMLDocument NewDocument;
 
         public MainWindow()
@@ -54,7 +54,7 @@ namespace AMLViewer
             ItemTypeGrid NewItemTypeGrid = DataViewBuilder.BuildGrid(CurrentItemType);
             tabAMLViews.Visibility = System.Windows.Visibility.Visible;
             ClosableTab NewTab = new ClosableTab();
-            NewTab.Title = NewDocumentDefnition.ItemTypeDefinitionList[CurrentItemType.ItemType].PluralLabel;
+            NewTab.Title = NewDocumentDefinition.ItemTypeDefinitionList[CurrentItemType.ItemType].PluralLabel;
             NewTab.Name = tabName;
             NewTab.Content = NewItemTypeGrid;
             tabAMLViews.Items.Insert(tabAMLViews.Items.Count, NewTab);
@@ -71,7 +71,7 @@ namespace AMLViewer
                 AMLItemType CurrentItemType = AMLDocument.ItemTypeListHeader[ItemType];
                 AMLTreeViewItem trAML = new AMLTreeViewItem();
                 trAML.IsExpanded = true;
-                trAML.Header = NewDocumentDefnition.ItemTypeDefinitionList[ItemType].PluralLabel;
+                trAML.Header = NewDocumentDefinition.ItemTypeDefinitionList[ItemType].PluralLabel;
                 foreach (AMLHeaderItem CurrentAMLHeaderItem in CurrentItemType.ItemHeaderList.Values.Where(headerItem => headerItem.IsTopLevelItem))
                 {
                     PopulateTopLevelTOC(trTopLevel, CurrentAMLHeaderItem.CurrentVersion);
@@ -87,12 +87,12 @@ namespace AMLViewer
             tr.Header = CurrentAMLItem.KeyedName;
             tr.ReferenceItemObject = CurrentAMLItem;
             trParent.Items.Add(tr);
-            foreach (AMLRelationshipType CurrentRelationshipTyoe in CurrentAMLItem.RelationshipTypeList.Values)
+            foreach (AMLRelationshipType CurrentRelationshipType in CurrentAMLItem.RelationshipTypeList.Values)
             {
                 AMLTreeViewItem trRelationship = new AMLTreeViewItem();
-                trRelationship.Header = NewDocumentDefnition.ItemTypeDefinitionList[CurrentRelationshipTyoe.RelationshipType].PluralLabel;
+                trRelationship.Header = NewDocumentDefinition.ItemTypeDefinitionList[CurrentRelationshipType.RelationshipType].PluralLabel;
                 tr.Items.Add(trRelationship);
-                foreach (AMLRelationShipItem CurrentAMLRelationshipItem in CurrentRelationshipTyoe.RelationshipItemList)
+                foreach (AMLRelationShipItem CurrentAMLRelationshipItem in CurrentRelationshipType.RelationshipItemList)
                 {
                     if (CurrentAMLRelationshipItem.RelatedItem != null)
                         PopulateTopLevelTOC(trRelationship, CurrentAMLRelationshipItem.RelatedItem);
@@ -104,7 +104,7 @@ namespace AMLViewer
 
 
         }
-        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        private void MenuItem_Click_Open(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -188,8 +188,8 @@ namespace AMLViewer
             {
                 zip.ExtractAll(TempPath, ExtractExistingFileAction.OverwriteSilently);
             }
-            NewDocumentDefnition = AMLDocumentDefinition.LoadAMLDocumentDefinition(TocPath);
-            App.Current.Properties["DocumentDefinition"] = NewDocumentDefnition;
+            NewDocumentDefinition = AMLDocumentDefinition.LoadAMLDocumentDefinition(TocPath);
+            App.Current.Properties["DocumentDefinition"] = NewDocumentDefinition;
             App.Current.Properties["TempPath"] = TempPath;
             NewDocument = AMLDocument.LoadAMLDocumentStructure(TocPath);
 
@@ -215,16 +215,16 @@ namespace AMLViewer
                 if (itemObj is AMLItem && (itemObj as AMLItem).ItemType.Equals("File"))
                 {
                     trMnCurrentItem = itemObj as AMLItem;
-                    var dataContext = new System.Windows.Controls.ContextMenu();
+                    var contextMenu = new System.Windows.Controls.ContextMenu();
                     var item = new MenuItem();
                     item.Header = "Save As";
                     item.Click += new RoutedEventHandler(mnSaveAs_Click);
-                    dataContext.Items.Add(item);
+                    contextMenu.Items.Add(item);
                     var itemOpen = new MenuItem();
                     itemOpen.Header = "Open";
                     itemOpen.Click += new RoutedEventHandler(mnOpen_Click);
-                    dataContext.Items.Add(itemOpen);
-                    dataContext.IsOpen = true;
+                    contextMenu.Items.Add(itemOpen);
+                    contextMenu.IsOpen = true;
                 }
             }
         }
