@@ -50,11 +50,7 @@ namespace AMLViewer
 
         public List<string> GetKeys()
         {
-            List<string> keyList;
-
-            keyList = Dic.Keys.ToList();
-
-            return keyList;
+            return Dic.Keys.ToList();
         }
 
     }

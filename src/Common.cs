@@ -86,7 +86,6 @@ namespace AMLViewer
                 AMLDataRow CurrentAMLRow = (AMLDataRow)rowView.Row;
                 AMLItem CurrentAMLItem = AMLDocument.GlobalItemHeaderList[CurrentAMLRow.ReferenceItemObject.AMLPropertiesList["ROOTID"]].VersionList[CurrentAMLRow.ReferenceItemObject.VersionId];
                 string SourcePath = AttachedFilePath(CurrentAMLItem);
-                string ext = Path.GetExtension(SourcePath);
                 Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
                 sd.FileName = CurrentAMLItem.AMLPropertiesList["filename"];
                 bool? ds = sd.ShowDialog();

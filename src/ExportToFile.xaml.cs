@@ -37,10 +37,9 @@ namespace AMLViewer
 
             if (userClickedOK == true)
             {
-                string strFileName;
                 CharacterSeperator = CSVChoice.getCharacterSeperator();
                 ExportedRowCount = 0;
-                strFileName = sfd1.FileName;
+                string strFileName = sfd1.FileName;
 
                 writer = new StreamWriter(strFileName);
 

@@ -245,7 +245,6 @@ namespace AMLViewer
             try
             {
                 string SourcePath = Common.AttachedFilePath(trMnCurrentItem);
-                string ext = Path.GetExtension(SourcePath);
                 Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
                 sd.FileName = trMnCurrentItem.AMLPropertiesList["filename"];
                 bool? result = sd.ShowDialog();

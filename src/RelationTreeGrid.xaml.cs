@@ -76,8 +76,7 @@ namespace AMLViewer
             #region Create Columns for Gridview
             foreach (ItemTypeProperty PropertyObject in DisplayPropertiesList)
             {
-                string PropertyName = "";
-                PropertyName = PropertyObject.ParentItemType + PropertyObject.Name;
+                string PropertyName = PropertyObject.ParentItemType + PropertyObject.Name;
 
                 RelationshipTable.Columns.Add(PropertyName);
                 RelationshipTable.Columns.Add("COLOR_" + PropertyName);
@@ -119,8 +118,7 @@ namespace AMLViewer
             foreach (ItemTypeProperty PropertyObject in this.DisplayPropertiesList)
             {
 
-                string columnName = "";
-                Dictionary<string, string> PropertyList = new Dictionary<string, string>();
+                Dictionary<string, string> PropertyList;
                 if (PropertyObject.ParentItemType == RelationshipType)
                 {
                     PropertyList = CurrentRelationshipItem.AMLPropertiesList;
@@ -131,7 +129,7 @@ namespace AMLViewer
 
                 }
 
-                columnName = PropertyObject.ParentItemType + PropertyObject.Name;
+                string columnName = PropertyObject.ParentItemType + PropertyObject.Name;
 
                 ParentRow[columnName] = PropertyList.ContainsKey(PropertyObject.Name) ?
                                                 PropertyList[PropertyObject.Name] : "";
@@ -197,8 +195,7 @@ namespace AMLViewer
                 //If Column already exists, no need to create again
                 if (this.expandableGrid.Columns.Where(column1 => column1.Header.ToString() == PropertyObject.Label || PropertyObject.Label == "").Count() <= 0)
                 {
-                    string PropertyName = "";
-                    PropertyName = PropertyObject.ParentItemType + PropertyObject.Name;
+                    string PropertyName = PropertyObject.ParentItemType + PropertyObject.Name;
                     
                     DataGridTemplateColumn MyColumn = new DataGridTemplateColumn();
                     expandableGrid.Columns.Add(MyColumn);
