@@ -85,15 +85,20 @@ namespace AMLViewer
             {
                 AMLDataRow CurrentAMLRow = (AMLDataRow)rowView.Row;
                 AMLItem CurrentAMLItem = AMLDocument.GlobalItemHeaderList[CurrentAMLRow.ReferenceItemObject.AMLPropertiesList["ROOTID"]].VersionList[CurrentAMLRow.ReferenceItemObject.VersionId];
-                string SourcePath = AttachedFilePath(CurrentAMLItem);
-                Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
-                sd.FileName = CurrentAMLItem.AMLPropertiesList["filename"];
-                bool? ds = sd.ShowDialog();
-                if (ds == true)
-                {
-                    File.Copy(SourcePath, sd.FileName, true);
-                    File.SetLastWriteTime(sd.FileName, DateTime.Now);
-                }
+                AttachedFileSaveAs(CurrentAMLItem);
+            }
+        }
+
+        public static void AttachedFileSaveAs(AMLItem Item)
+        {
+            string SourcePath = AttachedFilePath(Item);
+            Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
+            sd.FileName = Item.AMLPropertiesList["filename"];
+            bool? ds = sd.ShowDialog();
+            if (ds == true)
+            {
+                File.Copy(SourcePath, sd.FileName, true);
+                File.SetLastWriteTime(sd.FileName, DateTime.Now);
             }
         }
 

@@ -244,15 +244,7 @@ namespace AMLViewer
         {
             try
             {
-                string SourcePath = Common.AttachedFilePath(trMnCurrentItem);
-                Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
-                sd.FileName = trMnCurrentItem.AMLPropertiesList["filename"];
-                bool? result = sd.ShowDialog();
-                if (result == true)
-                {
-                    File.Copy(SourcePath, sd.FileName, true);
-                    File.SetLastWriteTime(sd.FileName, DateTime.Now);
-                }
+                Common.AttachedFileSaveAs(trMnCurrentItem);
             }
             catch (Exception ex)
             {
